@@ -175,8 +175,8 @@ public class UiHandler : MonoBehaviour
         temp8 = player.GetComponent<PlayerMovement>().getVirtue();
         temp9 = player.GetComponent<PlayerMovement>().getSin();
 
-        progress.value = player.GetComponent<PlayerMovement>().getVirtue();
-        progress2.value = player.GetComponent<PlayerMovement>().getSin(); 
+        progress.value = player.GetComponent<PlayerMovement>().getSin();
+        progress2.value = player.GetComponent<PlayerMovement>().getVirtue();
 
 
         //Checks for victory
