@@ -32,6 +32,7 @@ public class GameController : MonoBehaviour
     {
         StartCoroutine(SpawnEnemies());
         Cursor.visible = false;
+        tempTracker4 = time;
         
     }
 
