@@ -123,7 +123,7 @@ public class EnemyFollow : MonoBehaviour
         if(health == 200){
             anim.SetFloat("Walk", 0f);
             anim.SetTrigger("Rage");
-            speed = 0f;
+            speed = tempSpeed = 0f;
             Debug.Log("Rage");
 
             particle.Play();
@@ -140,9 +140,9 @@ public class EnemyFollow : MonoBehaviour
     IEnumerator Rage(){
         yield return new WaitForSeconds(2.5f);
         anim.SetFloat("Walk", 1f);
-        // After the 2.5s rage pause speed becomes 10, and following stores it, replacing the
-        // original walking speed.
-        speed = 10f;
+        // After the 2.5s rage pause both the speed and the walking speed that following restores
+        // become 10, replacing the original walking speed.
+        speed = tempSpeed = 10f;
     }
 
     /// <summary>
