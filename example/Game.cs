@@ -40,12 +40,12 @@ public static class Game {
         }
     }
 
-    // Starts the program: scene 0 is loaded, and its first frame brings up the main menu.
+    // Starts the program: scene 0 is loaded at the end of a frame, and the next frame brings up the main menu.
     public static string Load() {
-        Time.timeScale = 1;
         Ended = false;
         SceneManager.LoadScene(0);
         Engine.Frame();
+        Time.timeScale = 1;
         Engine.Frame();
         return Screen();
     }
@@ -73,7 +73,7 @@ public static class Game {
         return "unknown command: " + line + "\n";
     }
 
-    // The renderer's plain stand-in: displayed named elements, root objects, then the log, with repeats counted.
+    // The renderer's plain stand-in: displayed texts, bars and images, root objects, then the log, with repeats counted.
     static string Screen() {
         StringBuilder screen = new StringBuilder();
         foreach (UIDocument document in UnityEngine.Object.FindObjectsOfType<UIDocument>()) {
@@ -100,8 +100,8 @@ public static class Game {
             ProgressBar bar => bar.value.ToString("F0"),
             _ => element.style.backgroundImage.sprite?.name
         };
-        if (element.name != null && shown != null) {
-            screen.AppendLine(element.name + ": " + shown);
+        if (shown != null) {
+            screen.AppendLine(element.name == null ? shown : element.name + ": " + shown);
         }
         foreach (VisualElement child in element.Children()) {
             Show(child, screen);
