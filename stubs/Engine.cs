@@ -53,15 +53,16 @@ namespace UnityEngine {
             }
         }
 
-        internal GameObject Copy() {
+        internal GameObject Copy(Transform parent = null) {
             GameObject copy = new GameObject(name) { tag = tag, layer = layer };
+            copy.transform.parent = parent;
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localRotation = transform.localRotation;
             foreach (Component c in components.Skip(1)) {
                 copy.components.Add(c.CopyTo(copy));
             }
             foreach (Transform child in transform.children) {
-                child.gameObject.Copy().transform.parent = copy.transform;
+                child.gameObject.Copy(copy.transform);
             }
             return copy;
         }
@@ -213,12 +214,7 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute {
-        public readonly float min, max;
-
-        public RangeAttribute(float min, float max) {
-            this.min = min;
-            this.max = max;
-        }
+        public RangeAttribute(float min, float max) { }
     }
 
     public static class Time {
