@@ -16,11 +16,10 @@ namespace UnityEngine {
         internal bool destroyed;
         internal virtual bool dead => destroyed;
 
+        // As in the engine, a destroyed object equals null.
         static bool Dead(Object o) => o is null || o.dead;
         public static bool operator ==(Object a, Object b) => Dead(a) && Dead(b) || ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override bool Equals(object other) => base.Equals(other);
-        public override int GetHashCode() => base.GetHashCode();
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
