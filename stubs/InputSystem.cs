@@ -6,15 +6,13 @@ namespace UnityEngine.InputSystem {
     public class InputActionMap {
         internal static readonly List<InputActionMap> all = new List<InputActionMap>();
         internal readonly List<InputAction> actions = new List<InputAction>();
-        public readonly string name;
         public bool enabled { get; private set; }
 
+        // The map's name and the action's binding are not used: the host feeds input by action name.
         public InputActionMap(string name) {
-            this.name = name;
             all.Add(this);
         }
 
-        // The binding is kept for the reader only: the host feeds input by action name.
         public InputAction AddAction(string name, string binding = null) {
             InputAction action = new InputAction(name, this);
             actions.Add(action);
