@@ -68,7 +68,7 @@ public class EnemyFollow : MonoBehaviour
                 ready = false;
                 Debug.Log("hitting");
                 anim.SetBool("Hit", true);
-                target.SendMessage("Damage", 10);
+                target.SendMessage("Damage", 10f);
                 // Below 200 health every attack also plays the rage particles.
                 if(health < 200){
                     particle.Play();
@@ -89,7 +89,7 @@ public class EnemyFollow : MonoBehaviour
                 }
 
 
-                target.SendMessage("Damage", 10);
+                target.SendMessage("Damage", 10f);
                 StartCoroutine(Delay());
                 wait = false;
             }
@@ -175,7 +175,7 @@ public class EnemyFollow : MonoBehaviour
         Destroy(this.gameObject);
         // Runs after Destroy because Destroy only takes effect at the end of the frame; target
         // must still be non-null here.
-        target.SendMessage("IncScore",5);
+        target.SendMessage("IncScore",5f);
         target.SendMessage("IncKilledEnemies");
     }
     

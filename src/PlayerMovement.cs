@@ -210,7 +210,7 @@ public class PlayerMovement : MonoBehaviour {
             Collider[] hitColliders = Physics.OverlapSphere(transform.position, SinRadius);
             foreach (var hitCollider in hitColliders) {
                 if (hitCollider.gameObject.CompareTag("Enemy")) {
-                    hitCollider.SendMessage("Damage", 500.0);
+                    hitCollider.SendMessage("Damage", 500f);
                 }
             }
 
