@@ -183,7 +183,8 @@ namespace UnityEngine {
 
         MethodInfo Method(string name) => GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
-        // A number is converted to the parameter's type; an exception is logged and the frame goes on.
+        // As in the engine, a value is not converted to the parameter's type: a call with another
+        // type, even a number, fails with an error. An exception is logged and the frame goes on.
         internal bool Receive(string methodName, object value = null) {
             MethodInfo method = Method(methodName);
             if (method == null) {
@@ -191,8 +192,12 @@ namespace UnityEngine {
             }
             ParameterInfo[] parameters = method.GetParameters();
             Type type = parameters.FirstOrDefault()?.ParameterType;
+            if (type != null && !type.IsInstanceOfType(value)) {
+                Application.Log("Failed to call function " + methodName + " of class " + GetType().Name + " with a " + value?.GetType().Name + " for a " + type.Name, LogType.Error);
+                return true;
+            }
             try {
-                method.Invoke(this, type == null ? null : new[] { type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type) });
+                method.Invoke(this, type == null ? null : new[] { value });
             } catch (TargetInvocationException e) {
                 Application.Log(e.InnerException.GetType().Name + ": " + e.InnerException.Message, LogType.Exception);
             }

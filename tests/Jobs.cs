@@ -208,7 +208,7 @@ public class Jobs {
     [Fact]
     public void LosingShowsTheTotalAndStopsPlay() {
         Play.Start();
-        Play.Player.SendMessage("IncScore", 40);
+        Play.Player.SendMessage("IncScore", 40f);
         Play.Player.SendMessage("Damage", 100f);
         string screen = Play.Run("wait 0.5");
         Assert.Contains("You Lose\nTotal: 40pts\nRestart: [Restart]", screen);
