@@ -68,8 +68,7 @@ public class PlayerMovement : MonoBehaviour {
         // unpauses.
         difficulty = Time.timeScale;
 
-        Cursor
-            .visible = false;
+        Cursor.visible = false;
         Cursor.lockState = CursorLockMode.Locked;
         rb = GetComponent<Rigidbody>();
         playerInput = GetComponent<PlayerInput>();
@@ -115,8 +114,7 @@ public class PlayerMovement : MonoBehaviour {
         Vector2 mouseDelta = playerInputActions.Player.Look.ReadValue<Vector2>();
 
         Vector3 localEulerAngles = transform.localEulerAngles;
-        float x = mouseDelta.x;
-        localEulerAngles.y += x * mouseSensitivity;
+        localEulerAngles.y += mouseDelta.x * mouseSensitivity;
         transform.localRotation = Quaternion.AngleAxis(localEulerAngles.y, Vector3.up);
 
         // Input is read in local axes and turned into world space after the yaw is applied, so
@@ -176,31 +174,29 @@ public class PlayerMovement : MonoBehaviour {
         // The shot prefab follows holy, which Sin lowers from 3 to 0 as difficulty rises.
         if (ShotCooldown <= 0 && holy == 3) {
             animator.SetTrigger("Fire");
-            GameObject firee = (GameObject) Instantiate(holyFire, transform.position, transform.rotation);
+            GameObject firee = Instantiate(holyFire, transform.position, transform.rotation);
             firee.GetComponent<Rigidbody>().AddRelativeForce(new Vector3(shotVelocity, shotVelocity, shotVelocity));
             Destroy(firee, 8);
             ShotCooldown = ShotMax;
         } else if (ShotCooldown <= 0 && holy == 2) {
             animator.SetTrigger("Fire");
-            GameObject firee = (GameObject) Instantiate(taintedFire, transform.position, transform.rotation);
+            GameObject firee = Instantiate(taintedFire, transform.position, transform.rotation);
             firee.GetComponent<Rigidbody>().AddRelativeForce(new Vector3(shotVelocity, shotVelocity, shotVelocity));
             Destroy(firee, 8);
             ShotCooldown = ShotMax;
         } else if (ShotCooldown <= 0 && holy == 1) {
             animator.SetTrigger("Fire");
-            GameObject firee = (GameObject) Instantiate(cursedFire, transform.position, transform.rotation);
+            GameObject firee = Instantiate(cursedFire, transform.position, transform.rotation);
             firee.GetComponent<Rigidbody>().AddRelativeForce(new Vector3(shotVelocity, shotVelocity, shotVelocity));
             Destroy(firee, 8);
             ShotCooldown = ShotMax;
         } else if (ShotCooldown <= 0 && holy == 0) {
             animator.SetTrigger("Fire");
-            GameObject firee = (GameObject) Instantiate(unholyFire, transform.position, transform.rotation);
+            GameObject firee = Instantiate(unholyFire, transform.position, transform.rotation);
             firee.GetComponent<Rigidbody>().AddRelativeForce(new Vector3(shotVelocity, shotVelocity, shotVelocity));
             Destroy(firee, 8);
             ShotCooldown = ShotMax;
         }
-
-        return;
     }
 
     public void Sin(InputAction.CallbackContext context) {
@@ -333,8 +329,7 @@ public class PlayerMovement : MonoBehaviour {
         // About 20 steps of 0.05 seconds lay a trail for roughly one second at normal time scale,
         // and the player stays immune throughout.
         for (float i = 0; i < 2; i += 0.1f) {
-            Vector3 temppos = groundCheck.position;
-            GameObject firee = (GameObject) Instantiate(DashRadius, temppos, Quaternion.identity);
+            GameObject firee = Instantiate(DashRadius, groundCheck.position, Quaternion.identity);
             yield return new WaitForSeconds(0.05f);
             // Each trail piece is scheduled to be removed 2 seconds after its wait ends.
             Destroy(firee, 2);
