@@ -22,8 +22,8 @@ public class GameController : MonoBehaviour
 
     [SerializeField]
     private int tempTracker, tempTracker2; //ensures a crystal is created every 5 kills
-    private int tempTracker3; //used for emergency timer
-    private float tempTracker4; //used for emergency timer
+    private int lastKilledEnemies; //used for emergency timer
+    private float lastKillTime; //used for emergency timer
     [SerializeField]
     private bool mini; //ensures there is a second enemy every 20 kills
     private int survivedWaves;
@@ -32,7 +32,7 @@ public class GameController : MonoBehaviour
     {
         StartCoroutine(SpawnEnemies());
         Cursor.visible = false;
-        tempTracker4 = time;
+        lastKillTime = time;
         
     }
 
@@ -60,13 +60,13 @@ public class GameController : MonoBehaviour
         }
 
         //emergency timer
-        if(killedEnemies != tempTracker3){
-            tempTracker3 = killedEnemies;
-            tempTracker4 = time;
+        if(killedEnemies != lastKilledEnemies){
+            lastKilledEnemies = killedEnemies;
+            lastKillTime = time;
         }
 
         //spawn new enemies if nothing has been killed for too long
-        if(tempTracker4 - time > emergencyTime){
+        if(lastKillTime - time > emergencyTime){
             // Zeroing the count makes the spawn loop start a new wave on its next check; if no
             // kills follow, this repeats every frame past the limit.
             currentNumberOfEnemies = 0;
@@ -104,17 +104,16 @@ public class GameController : MonoBehaviour
 
                     float angles = Random.Range(0, 360);
                     float spawnX = playerTransform.transform.localPosition.x + Mathf.Cos(angles * Mathf.Deg2Rad) * spawnDistance;
-                    // Named spawnY but holds the world z coordinate; enemies are spawned 25 to 99
-                    // units away in the horizontal plane.
-                    float spawnY = playerTransform.transform.localPosition.z + Mathf.Sin(angles * Mathf.Deg2Rad) * spawnDistance;
+                    // Enemies are spawned 25 to 99 units away in the horizontal plane.
+                    float spawnZ = playerTransform.transform.localPosition.z + Mathf.Sin(angles * Mathf.Deg2Rad) * spawnDistance;
 
                     Instantiate(enemy, 
-                                new Vector3(spawnX, 15f, spawnY), 
+                                new Vector3(spawnX, 15f, spawnZ), 
                                 this.transform.rotation);
  
                     if(mini){
                         Instantiate(enemy2, 
-                                    new Vector3(spawnX + 2, 15f, spawnY + 2), 
+                                    new Vector3(spawnX + 2, 15f, spawnZ + 2), 
                                     this.transform.rotation);
                         // The extra enemy counts toward the wave so the next wave waits for it
                         // too.
@@ -149,9 +148,9 @@ public class GameController : MonoBehaviour
             
         float angles = Random.Range(0, 360);
         float spawnX = playerTransform.transform.localPosition.x + Mathf.Cos(angles * Mathf.Deg2Rad) * spawnDistance;
-        float spawnY = playerTransform.transform.localPosition.z + Mathf.Sin(angles * Mathf.Deg2Rad) * spawnDistance;
+        float spawnZ = playerTransform.transform.localPosition.z + Mathf.Sin(angles * Mathf.Deg2Rad) * spawnDistance;
 
-        Instantiate(crystal, new Vector3(spawnX,15f,spawnY), this.transform.rotation);
+        Instantiate(crystal, new Vector3(spawnX,15f,spawnZ), this.transform.rotation);
         
         tempTracker += 5;
     }
