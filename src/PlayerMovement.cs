@@ -292,8 +292,8 @@ public class PlayerMovement : MonoBehaviour {
         cam.SendMessage("lossControl", Loss);
     }
 
-    public void UISwap(bool temp) {
-        if (temp) {
+    public void UISwap(bool toUI) {
+        if (toUI) {
             Time.timeScale = 0;
 
             Cursor.visible = true;

@@ -37,8 +37,8 @@ public class UiHandler : MonoBehaviour
     public VisualElement ammo3;
 
     //UI elements for the sin and virtue bars
-    private ProgressBar progress;
-    private ProgressBar progress2;
+    private ProgressBar sinLoad;
+    private ProgressBar virtueLoad;
 
     //Will update the ammo logo to become full
     public Texture2D fireFull;
@@ -71,8 +71,8 @@ public class UiHandler : MonoBehaviour
         StartUI();
 
         //Sets the values for the HUD
-        progress = root.Q<ProgressBar>("SinLoad");
-        progress2 = root.Q<ProgressBar>("VirtueLoad");
+        sinLoad = root.Q<ProgressBar>("SinLoad");
+        virtueLoad = root.Q<ProgressBar>("VirtueLoad");
         Score = root.Q<Label>("Score");
         TotalScore = root.Q<Label>("Total");
         total = root.Q<Label>("TotalScore");
@@ -112,10 +112,10 @@ public class UiHandler : MonoBehaviour
         controls.clicked += () => { Controls(); };
 
         //Sets the colors of the progress bar
-        progress.Q(null, "unity-progress-bar__progress").style.backgroundColor = new Color(1f, 0.54f, 0.75f, 1f);
+        sinLoad.Q(null, "unity-progress-bar__progress").style.backgroundColor = new Color(1f, 0.54f, 0.75f, 1f);
         // The fill is the child with this built-in USS class, so only the filled part is
         // recoloured and the background keeps its look.
-        progress2.Q(null, "unity-progress-bar__progress").style.backgroundColor = new Color(0.67f, 0.22f, 0.73f, 1f);
+        virtueLoad.Q(null, "unity-progress-bar__progress").style.backgroundColor = new Color(0.67f, 0.22f, 0.73f, 1f);
 
         //Sets the starting points for the score, health, and sin UI
         Score.text = "Score: " + player.GetComponent<PlayerMovement>().score.ToString();
@@ -123,13 +123,13 @@ public class UiHandler : MonoBehaviour
         total.text = player.GetComponent<PlayerMovement>().score.ToString() + "pts";
         Health.text = "Health: " + player.GetComponent<PlayerMovement>().health.ToString();
         Ammo = player.GetComponent<PlayerMovement>().VirtueAmmo;
-        float temp = player.GetComponent<PlayerMovement>().getDifficulty();
+        float difficulty = player.GetComponent<PlayerMovement>().getDifficulty();
         // Cuts the text to at most 6 characters without rounding, e.g. 0.3333333 shows "0.3333"
         // and 12.5 shows "12.5". The Min keeps Substring from running past the end.
-        int digits = temp.ToString().Length;
+        int digits = difficulty.ToString().Length;
         int digitnumber = Mathf.Min(6,digits);
-        string temp3 = temp.ToString().Substring(0,digitnumber);
-        Sin.text = "Sin: " + temp3;
+        string difficultyText = difficulty.ToString().Substring(0,digitnumber);
+        Sin.text = "Sin: " + difficultyText;
         killed.text = GetComponent<GameController>().killedEnemies.ToString(); 
         string timeText = GetComponent<GameController>().time.ToString();
         // Keeps only the first 3 characters, e.g. 45.678 shows "45.", 120.5 shows "120" and 9.25
@@ -162,11 +162,11 @@ public class UiHandler : MonoBehaviour
         total.text = player.GetComponent<PlayerMovement>().score.ToString() + "pts";
         TotalScore.text = player.GetComponent<PlayerMovement>().score.ToString() + "pts";
         Health.text = "Health: " + player.GetComponent<PlayerMovement>().health.ToString();
-        float temp = player.GetComponent<PlayerMovement>().getDifficulty();
-        int digits = temp.ToString().Length;
+        float difficulty = player.GetComponent<PlayerMovement>().getDifficulty();
+        int digits = difficulty.ToString().Length;
         int digitnumber = Mathf.Min(6,digits);
-        string temp3 = temp.ToString().Substring(0,digitnumber);
-        Sin.text = "Sin: " + temp3;
+        string difficultyText = difficulty.ToString().Substring(0,digitnumber);
+        Sin.text = "Sin: " + difficultyText;
         Ammo = player.GetComponent<PlayerMovement>().VirtueAmmo;
         killed.text = GetComponent<GameController>().killedEnemies.ToString(); 
         string timeText = GetComponent<GameController>().time.ToString();
@@ -175,8 +175,8 @@ public class UiHandler : MonoBehaviour
         temp8 = player.GetComponent<PlayerMovement>().getVirtue();
         temp9 = player.GetComponent<PlayerMovement>().getSin();
 
-        progress.value = player.GetComponent<PlayerMovement>().getSin();
-        progress2.value = player.GetComponent<PlayerMovement>().getVirtue();
+        sinLoad.value = player.GetComponent<PlayerMovement>().getSin();
+        virtueLoad.value = player.GetComponent<PlayerMovement>().getVirtue();
 
 
         //Checks for victory
@@ -290,14 +290,14 @@ public class UiHandler : MonoBehaviour
     }
 
     //Loads the win or loss aspect of the UI.
-    public void GameOver(bool temp)
+    public void GameOver(bool won)
     {
 
         // Totals are written again here so the end screen shows the score at the moment it opened.
         total.text = player.GetComponent<PlayerMovement>().score.ToString() + "pts";
         TotalScore.text = player.GetComponent<PlayerMovement>().score.ToString() + "pts";
 
-        if (temp)
+        if (won)
         {
             root.Q<VisualElement>("Win").style.display = DisplayStyle.Flex;
         }
@@ -312,10 +312,10 @@ public class UiHandler : MonoBehaviour
     /// <summary>
     /// Only toggles the "Pause" panel. It neither changes timeScale nor hides other panels.
     /// </summary>
-    public void Pause(bool temp)
+    public void Pause(bool paused)
     {
 
-        if (temp)
+        if (paused)
         {
             root.Q<VisualElement>("Pause").style.display = DisplayStyle.Flex;
         }
