@@ -11,7 +11,7 @@ public class EnemyFollow : MonoBehaviour
     public float attackRange;
     public float health;
     private Animator anim;
-    private float tempSpeed;
+    private float walkSpeed;
     private ParticleSystem particle;
     private bool wait;
 
@@ -20,7 +20,7 @@ public class EnemyFollow : MonoBehaviour
         anim = GetComponent<Animator>();
         anim.SetFloat("Walk", 1f);
         particle = GetComponentInChildren<ParticleSystem>();
-        tempSpeed = speed;
+        walkSpeed = speed;
 
     }
 
@@ -46,7 +46,7 @@ public class EnemyFollow : MonoBehaviour
             // Only store speeds above 1 so the zero set while attacking never overwrites the
             // walking speed restored when following.
             if(speed > 1){
-                tempSpeed = speed;
+                walkSpeed = speed;
             }
 
             speed = 0;
@@ -101,12 +101,12 @@ public class EnemyFollow : MonoBehaviour
 
             transform.position = Vector3.MoveTowards(transform.position, target.transform.position, speed * Time.deltaTime);
             anim.SetFloat("Walk", 1f);
-            speed = tempSpeed;
+            speed = walkSpeed;
         }
         //in range, waiting for the next attack
         else{
             if(speed > 1){
-                tempSpeed = speed;
+                walkSpeed = speed;
             }
             speed = 0;
         }
@@ -123,7 +123,7 @@ public class EnemyFollow : MonoBehaviour
         if(health == 200){
             anim.SetFloat("Walk", 0f);
             anim.SetTrigger("Rage");
-            speed = tempSpeed = 0f;
+            speed = walkSpeed = 0f;
             Debug.Log("Rage");
 
             particle.Play();
@@ -142,7 +142,7 @@ public class EnemyFollow : MonoBehaviour
         anim.SetFloat("Walk", 1f);
         // After the 2.5s rage pause both the speed and the walking speed that following restores
         // become 10, replacing the original walking speed.
-        speed = tempSpeed = 10f;
+        speed = walkSpeed = 10f;
     }
 
     /// <summary>

@@ -20,7 +20,7 @@ public class projectile : MonoBehaviour {
     private GameObject player;
     [SerializeField]
     private float damage;
-    private Vector3 tempVector;
+    private Vector3 direction;
 
     // Start is called before the first frame update
     void Start() {
@@ -43,11 +43,11 @@ public class projectile : MonoBehaviour {
         }
 
         if (target != null) {
-            tempVector = target.position - transform.position;
-            tempVector.Normalize();
+            direction = target.position - transform.position;
+            direction.Normalize();
             // rotationSpeed·deltaTime is the Slerp fraction per frame, so at 0 the shot never
             // turns.
-            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(tempVector), rotationSpeed * Time.deltaTime);
+            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(direction), rotationSpeed * Time.deltaTime);
         } else {
             try {
                 trackClosestEnemy();
